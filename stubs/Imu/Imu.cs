@@ -58,7 +58,7 @@ public class Imu : IDisposable
     }
 
     // start label, the values as little-endian floats, end label
-    private static byte[] Packet(byte startLabel, byte endLabel, params float[] values)
+    public static byte[] Packet(byte startLabel, byte endLabel, params float[] values)
     {
         return new[] { startLabel }.Concat(values.SelectMany(BitConverter.GetBytes)).Append(endLabel).ToArray();
     }
