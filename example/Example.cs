@@ -24,13 +24,14 @@ public static class Example
         GameObject chip = new GameObject("chip");
         chip.AddComponent<Chip>().dropdown = modes;
         GameObject sensor = new GameObject("sensor");
-        sensor.AddComponent<Sensor>()._chip = chip.GetComponent<Chip>();
-        sensor.GetComponent<Sensor>().dropdown = modes;
+        Sensor sensorScript = sensor.AddComponent<Sensor>();
+        sensorScript._chip = chip.GetComponent<Chip>();
+        sensorScript.dropdown = modes;
         GameObject gameManager = new GameObject("GameManager");
-        gameManager.AddComponent<GameManager>();
+        GameManager manager = gameManager.AddComponent<GameManager>();
         // [SerializeField] fields, set as the engine's serializer does
-        Serialize(gameManager.GetComponent<GameManager>(), "_errorMessage", errorMessage.GetComponent<Text>());
-        Serialize(gameManager.GetComponent<GameManager>(), "portname", portName.GetComponent<Dropdown>());
+        Serialize(manager, "_errorMessage", errorMessage.GetComponent<Text>());
+        Serialize(manager, "portname", portName.GetComponent<Dropdown>());
 
         GameObject[] scene = { mode, portName, errorMessage, chip, sensor, gameManager };
         foreach (GameObject gameObject in scene)

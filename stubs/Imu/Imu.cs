@@ -29,7 +29,7 @@ public class Imu : IDisposable
         _path = path;
         _master = posix_openpt(O_RDWR | O_NOCTTY);
         if (_master < 0 || grantpt(_master) != 0 || unlockpt(_master) != 0)
-            throw new IOException("No pseudo-terminal: ");
+            throw new IOException("No pseudo-terminal");
         File.Delete(path);
         File.CreateSymbolicLink(path, Marshal.PtrToStringAnsi(ptsname(_master)));
         // Writes block while nobody reads the port, so nothing waits for this thread.
