@@ -46,11 +46,12 @@ public class Chip : MonoBehaviour {
         {
             try
             {
-                // The result of TryEnterReadLock is ignored, so if the lock is not taken within 5
-                // ms, ExitReadLock throws and the frame keeps the previous local copy.
-                _rw.TryEnterReadLock(5);
-                Array.Copy(_anglesShared, _anglesLocal, 3);
-                _rw.ExitReadLock();
+                // If the lock is not taken within 5 ms, the frame keeps the previous local copy.
+                if (_rw.TryEnterReadLock(5))
+                {
+                    Array.Copy(_anglesShared, _anglesLocal, 3);
+                    _rw.ExitReadLock();
+                }
             }
             catch(NullReferenceException e)
             {
@@ -73,9 +74,11 @@ public class Chip : MonoBehaviour {
         {
             try
             {
-                _rw.TryEnterReadLock(5);
-                _qLocal = _qShared;
-                _rw.ExitReadLock();
+                if (_rw.TryEnterReadLock(5))
+                {
+                    _qLocal = _qShared;
+                    _rw.ExitReadLock();
+                }
             }
             catch(NullReferenceException e)
             {
@@ -102,18 +105,18 @@ public class Chip : MonoBehaviour {
     /// </summary>
     public void UpdateSharedAngles(float[] angles)
     {
-        _rw.TryEnterWriteLock(5);     // enter write-lock
+        if (!_rw.TryEnterWriteLock(5)) return;     // enter write-lock, or drop this packet
         Array.Copy(angles, _anglesShared, 3);
         _rw.ExitWriteLock();           // exit write-lock
     }
 
     public void UpdateQuaternion(Quaternion q)
     {
-        _rw.TryEnterWriteLock(5);     // enter write-lock
+        if (!_rw.TryEnterWriteLock(5)) return;     // enter write-lock, or drop this packet
         _qShared = ConvertToUnity(q);
-        _rw.ExitWriteLock();           // exit write-lock
 
-        // Only the first quaternion after start is captured as the reference pose.
+        // Only the first quaternion after start is captured as the reference pose, under the same
+        // lock, so that a frame that sees it sees its reference too.
         if(_iniRead)
         {
             _iniRead = false;
@@ -121,6 +124,7 @@ public class Chip : MonoBehaviour {
             // becomes (0, -0.7071, 0, 0.7071).
             _iniQ = new Quaternion(-_qShared.x, -_qShared.y, -_qShared.z, _qShared.w);
         }
+        _rw.ExitWriteLock();           // exit write-lock
         
     }
 

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class PortNameDropDown : MonoBehaviour
 {
 
-    private string[] _ports;
+    private string[] _ports = new string[0];
     private Dropdown _dropdown;
 
     // Use this for initialization
@@ -19,7 +19,7 @@ public class PortNameDropDown : MonoBehaviour
 
     /// <summary>
     /// Only Windows and macOS fill _ports; on other platforms _ports keeps its previous value, and
-    /// it is null if never set.
+    /// it is empty if never set.
     /// </summary>
     public void UpdateList()
     {

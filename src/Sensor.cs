@@ -26,7 +26,7 @@ public class Sensor : MonoBehaviour {
 
     /// <summary>
     /// Each buffer is sized to hold at least one full packet (14 or 18 bytes) wherever it starts in
-    /// the stream: 26 for angles and 38 for quaternions.
+    /// the stream: 27 for angles and 38 for quaternions.
     /// </summary>
     public void ChangeMode()
     {
@@ -35,12 +35,12 @@ public class Sensor : MonoBehaviour {
 
         if (String.Equals(_mode, "Angle"))
         {
-            _bufferSize = 26;
+            _bufferSize = 27;
             _buffer = new byte[_bufferSize];
         }
         else
         {
-            // The buffer is replaced here while the read thread may still be using the old one.
+            // The read thread keeps the buffer it started a read with and takes this one at the next.
             _bufferSize = 38;
             _buffer = new byte[_bufferSize];
         }
@@ -61,26 +61,27 @@ public class Sensor : MonoBehaviour {
             {
                 // Discarding stale input means each parse uses fresh data rather than a backlog.
                 _serialPort.DiscardInBuffer();
+                byte[] buffer = _buffer;
                 int read_h = 0;
                 // Read can return fewer bytes than asked, so the loop continues until the buffer
                 // is full; a timeout throws and restarts the outer loop.
                 do
                 {
-                    read_h += _serialPort.Read(_buffer, read_h, (_bufferSize - read_h));
-                } while (read_h != _bufferSize);
+                    read_h += _serialPort.Read(buffer, read_h, (buffer.Length - read_h));
+                } while (read_h != buffer.Length);
 
-                if (read_h == _bufferSize)
+                if (read_h == buffer.Length)
                 {
                     if (String.Equals(_mode, "Angle"))
                     {
-                        float[] angles = Utility.ParseAngle(_buffer);
+                        float[] angles = Utility.ParseAngle(buffer);
 
                         if (angles != null)
                             _chip.UpdateSharedAngles(angles);
                     }
                     else
                     {
-                        Quaternion q = Utility.ParseQuaternion(_buffer);
+                        Quaternion q = Utility.ParseQuaternion(buffer);
 
                         // ParseQuaternion signals "no packet found" with infinite components.
                         if (q.w != Mathf.Infinity)
@@ -113,6 +114,14 @@ public class Sensor : MonoBehaviour {
             return false;
         }
 
+        // A second connect first ends the previous read thread and closes its port
+        if (_thread != null)
+        {
+            OnDisable();
+            _thread.Join();
+            _programActive = true;
+        }
+
         // Initialize the buffer for storing received data
         _buffer = new byte[_bufferSize];
 
@@ -129,7 +138,7 @@ public class Sensor : MonoBehaviour {
             _serialPort.ReadTimeout = _readTimeOut; // Set the read timeout
             _serialPort.Open(); // Open the port for communication
 
-            // A new thread starts on every successful call.
+            // A new thread starts on every successful call, after the previous one has ended.
             _thread = new Thread(ProcessData);
             _thread.Start();
 

@@ -84,6 +84,14 @@ public class SceneTests
 
             Example.Handle(scene, "connect");
             Assert.Equal("", error.text);
+            SerialPort first = Field<SerialPort>(sensor, "_serialPort");
+            Thread firstThread = Field<Thread>(sensor, "_thread");
+            Assert.True(first.IsOpen);
+
+            // A second connect replaces the first port and its read thread.
+            Example.Handle(scene, "connect");
+            Assert.False(first.IsOpen);
+            Assert.False(firstThread.IsAlive);
             Assert.True(Field<SerialPort>(sensor, "_serialPort").IsOpen);
         });
     }
