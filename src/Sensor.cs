@@ -62,15 +62,15 @@ public class Sensor : MonoBehaviour {
                 // Discarding stale input means each parse uses fresh data rather than a backlog.
                 _serialPort.DiscardInBuffer();
                 byte[] buffer = _buffer;
-                int read_h = 0;
+                int bytesRead = 0;
                 // Read can return fewer bytes than asked, so the loop continues until the buffer
                 // is full; a timeout throws and restarts the outer loop.
                 do
                 {
-                    read_h += _serialPort.Read(buffer, read_h, (buffer.Length - read_h));
-                } while (read_h != buffer.Length);
+                    bytesRead += _serialPort.Read(buffer, bytesRead, (buffer.Length - bytesRead));
+                } while (bytesRead != buffer.Length);
 
-                if (read_h == buffer.Length)
+                if (bytesRead == buffer.Length)
                 {
                     if (String.Equals(_mode, "Angle"))
                     {
